@@ -1,8 +1,10 @@
 using BepInEx.Configuration;
 using HarmonyLib;
 using UnityEngine;
-using Minimap = global::Minimap;
 
 namespace MapAndMarkers
 {
+    internal static class CrossDeathPatches
+    {
+    }
 }

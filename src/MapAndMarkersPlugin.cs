@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using BepInEx;
 using BepInEx.Configuration;
 using HarmonyLib;
-using Minimap = global::Minimap;
 
 namespace MapAndMarkers
 {
@@ -152,5 +151,15 @@ namespace MapAndMarkers
             // The null check covers the case where Awake never created the Harmony instance.
             _harmony?.UnpatchSelf();
         }
+    }
+
+    /// <summary>
+    /// How marker names show on the large map: the game's own zoom rule, always, or never.
+    /// </summary>
+    public enum PinTextMode
+    {
+        Vanilla,
+        AlwaysShow,
+        AlwaysHide
     }
 }

@@ -364,11 +364,11 @@ namespace MapAndMarkers
             foreach (var group in MapAndMarkersPlugin.MarkerGroups)
             {
                 bool show = false;
-                foreach (var type in group.types)
+                foreach (var type in group.Types)
                     if (solo.Contains(type))
                         { show = true; break; }
 
-                foreach (var type in group.types)
+                foreach (var type in group.Types)
                     if (MapAndMarkersPlugin.PinVisibilityConfigs.TryGetValue(type, out var cfg))
                         cfg.Value = show;
             }
@@ -380,7 +380,7 @@ namespace MapAndMarkers
         private void SetAllMarkers(bool visible)
         {
             foreach (var group in MapAndMarkersPlugin.MarkerGroups)
-                foreach (var type in group.types)
+                foreach (var type in group.Types)
                     if (MapAndMarkersPlugin.PinVisibilityConfigs.TryGetValue(type, out var cfg))
                         cfg.Value = visible;
             ApplyMarkerVisibility();

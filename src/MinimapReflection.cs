@@ -4,7 +4,6 @@ using System;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
-using Minimap = global::Minimap;
 
 namespace MapAndMarkers
 {

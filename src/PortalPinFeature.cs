@@ -1,8 +1,18 @@
 using BepInEx.Configuration;
 using HarmonyLib;
 using UnityEngine;
-using Minimap = global::Minimap;
 
 namespace MapAndMarkers
 {
+    internal static class PortalPatches
+    {
+        internal static bool NeedsSync;
+    }
+
+    internal static class PortalPinManager
+    {
+        internal static void SyncActivePortals()
+        {
+        }
+    }
 }

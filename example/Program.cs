@@ -1,0 +1,89 @@
+// The host's part: loads the plug-in as the mod loader would, starts the game's minimap and runs
+// the game's world from typed lines, one game event a line, printing what the game would show.
+using System;
+using System.Globalization;
+using MapAndMarkers;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+const float FrameTime = 1f / 60f;
+string[] panelControls =
+{
+    "EyeBtn_Death", "EyeBtn_Boss", "EyeBtn_Fire", "EyeBtn_House", "EyeBtn_Hammer", "EyeBtn_Dot", "EyeBtn_Portal",
+    "Toggle_Bed", "Toggle_Player", "Toggle_Quest"
+};
+
+new GameObject("BepInEx_Manager").AddComponent<MapAndMarkersPlugin>();
+var minimap = new GameObject("Minimap").AddComponent<Minimap>();
+Engine.RunFrame(FrameTime);
+
+string line;
+while ((line = Console.ReadLine()) != null)
+{
+    var words = line.Split(' ', 5, StringSplitOptions.RemoveEmptyEntries);
+    try
+    {
+        switch (words.Length > 0 ? words[0] : "")
+        {
+            case "": break;
+            case "map":
+                minimap.SetMapMode(words[1] == "large" ? Minimap.MapMode.Large : Minimap.MapMode.Small);
+                break;
+            case "click":
+                var button = GameObject.Find(words[1])?.GetComponent<Button>();
+                if (button == null) Console.WriteLine("no button " + words[1] + " is shown");
+                else button.onClick.Invoke();
+                break;
+            case "wait":
+                for (float waited = 0f; waited < Number(words[1]); waited += FrameTime)
+                    Engine.RunFrame(FrameTime);
+                break;
+            case "pin":
+                minimap.AddPin(At(words[2], words[3]), Enum.Parse<Minimap.PinType>(words[1], true), words.Length > 4 ? words[4] : "", true, false);
+                break;
+            case "zoom":
+                minimap.SetZoom(Number(words[1]));
+                break;
+            case "pins":
+                foreach (var pin in minimap.GetPins())
+                {
+                    var icon = pin.m_iconElement;
+                    Console.WriteLine($"{pin.m_type} \"{pin.m_name}\" at {pin.m_pos.x:0.#} {pin.m_pos.z:0.#}{(pin.m_checked ? " crossed" : "")}: "
+                        + (icon == null ? "not drawn yet" : $"icon {(icon.enabled ? "shown" : "hidden")} colour {icon.color.r:0.##} {icon.color.g:0.##} {icon.color.b:0.##} {icon.color.a:0.##}, "
+                        + $"name {(pin.m_nameElement.enabled ? "shown" : "hidden")}"));
+                }
+                break;
+            case "panel":
+                var header = GameObject.Find("MapVisualsHeader");
+                if (header == null)
+                {
+                    Console.WriteLine("no panel is shown");
+                    break;
+                }
+                var textMode = GameObject.Find("TextModeBtn");
+                Console.WriteLine(header.GetComponentInChildren<TMP_Text>().text + ", body "
+                    + (textMode == null ? "hidden" : "shown, " + textMode.GetComponentInChildren<TMP_Text>().text));
+                foreach (var name in panelControls)
+                {
+                    // The panel tints a control green while its group is shown.
+                    var background = GameObject.Find(name)?.GetComponent<Image>();
+                    if (background != null)
+                        Console.WriteLine("  " + name + ": " + (background.color.g > background.color.r ? "shown" : "hidden"));
+                }
+                break;
+            default:
+                Console.WriteLine("unknown line: " + line);
+                break;
+        }
+    }
+    catch (Exception e) when (e is FormatException || e is ArgumentException || e is IndexOutOfRangeException)
+    {
+        Console.WriteLine("can't do that: " + line);
+    }
+    Engine.RunFrame(FrameTime);
+}
+
+static float Number(string word) => float.Parse(word, CultureInfo.InvariantCulture);
+
+static Vector3 At(string x, string z) => new Vector3(Number(x), 0f, Number(z));
