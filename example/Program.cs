@@ -1,6 +1,7 @@
 // The host's part: loads the plug-in as the mod loader would, starts the game's minimap and runs
 // the game's world from typed lines, one game event a line, printing what the game would show.
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using MapAndMarkers;
 using TMPro;
@@ -17,6 +18,7 @@ string[] panelControls =
 new GameObject("BepInEx_Manager").AddComponent<MapAndMarkersPlugin>();
 var minimap = new GameObject("Minimap").AddComponent<Minimap>();
 Engine.RunFrame(FrameTime);
+var headstones = new List<TombStone>();
 
 string line;
 while ((line = Console.ReadLine()) != null)
@@ -54,6 +56,13 @@ while ((line = Console.ReadLine()) != null)
                         + $"name {(pin.m_nameElement.enabled ? "shown" : "hidden")}"));
                 }
                 break;
+            case "die":
+                minimap.OnPlayerDeath(At(words[1], words[2]));
+                headstones.Add(Spawn<TombStone>(words[1], words[2]));
+                break;
+            case "loot":
+                Nth(headstones, words[1]).TakeAllItems();
+                break;
             case "panel":
                 var header = GameObject.Find("MapVisualsHeader");
                 if (header == null)
@@ -85,5 +94,20 @@ while ((line = Console.ReadLine()) != null)
 }
 
 static float Number(string word) => float.Parse(word, CultureInfo.InvariantCulture);
+
+// The N-th thing placed, counted from 1; one that was removed is gone from the game.
+static T Nth<T>(List<T> things, string n) where T : Component
+{
+    var thing = things[int.Parse(n) - 1];
+    return thing != null ? thing : throw new ArgumentException("gone");
+}
+
+// The game places a thing: its position is set before the engine wakes it.
+static T Spawn<T>(string x, string z) where T : Component
+{
+    var go = new GameObject(typeof(T).Name);
+    go.transform.position = At(x, z);
+    return go.AddComponent<T>();
+}
 
 static Vector3 At(string x, string z) => new Vector3(Number(x), 0f, Number(z));

@@ -151,6 +151,16 @@ namespace MapAndMarkers
             // The null check covers the case where Awake never created the Harmony instance.
             _harmony?.UnpatchSelf();
         }
+
+        /// <summary>
+        /// Distance on the ground plane: x and z only, so height differences don't count.
+        /// </summary>
+        internal static float GroundDistance(UnityEngine.Vector3 a, UnityEngine.Vector3 b)
+        {
+            float dx = a.x - b.x;
+            float dz = a.z - b.z;
+            return UnityEngine.Mathf.Sqrt(dx * dx + dz * dz);
+        }
     }
 
     /// <summary>
