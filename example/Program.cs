@@ -19,11 +19,14 @@ new GameObject("BepInEx_Manager").AddComponent<MapAndMarkersPlugin>();
 var minimap = new GameObject("Minimap").AddComponent<Minimap>();
 Engine.RunFrame(FrameTime);
 var headstones = new List<TombStone>();
+var portals = new List<TeleportWorld>();
 
 string line;
 while ((line = Console.ReadLine()) != null)
 {
-    var words = line.Split(' ', 5, StringSplitOptions.RemoveEmptyEntries);
+    var words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+    // The rest of the line after the first words, for names and tags with spaces.
+    string Rest(int skip) => line.Split(' ', skip + 1, StringSplitOptions.RemoveEmptyEntries) is var w && w.Length > skip ? w[skip] : "";
     try
     {
         switch (words.Length > 0 ? words[0] : "")
@@ -42,7 +45,7 @@ while ((line = Console.ReadLine()) != null)
                     Engine.RunFrame(FrameTime);
                 break;
             case "pin":
-                minimap.AddPin(At(words[2], words[3]), Enum.Parse<Minimap.PinType>(words[1], true), words.Length > 4 ? words[4] : "", true, false);
+                minimap.AddPin(At(words[2], words[3]), Enum.Parse<Minimap.PinType>(words[1], true), Rest(4), true, false);
                 break;
             case "zoom":
                 minimap.SetZoom(Number(words[1]));
@@ -62,6 +65,16 @@ while ((line = Console.ReadLine()) != null)
                 break;
             case "loot":
                 Nth(headstones, words[1]).TakeAllItems();
+                break;
+            case "portal":
+                portals.Add(Spawn<TeleportWorld>(words[1], words[2]));
+                if (words.Length > 3) portals[^1].SetText(Rest(3));
+                break;
+            case "tag":
+                Nth(portals, words[1]).SetText(Rest(2));
+                break;
+            case "unportal":
+                UnityEngine.Object.Destroy(Nth(portals, words[1]).gameObject);
                 break;
             case "panel":
                 var header = GameObject.Find("MapVisualsHeader");

@@ -44,7 +44,6 @@ namespace UnityEngine
         public static void Destroy(Object obj)
         {
             if (obj == null) return;
-            obj._destroyed = true;
             if (obj is GameObject go)
             {
                 GameObject.live.Remove(go);
@@ -60,6 +59,8 @@ namespace UnityEngine
                 if (component is MonoBehaviour behaviour)
                     Engine.Call(behaviour, "OnDestroy");
             }
+            // As in the engine, the object still compares equal to itself during OnDestroy.
+            obj._destroyed = true;
         }
     }
 
