@@ -20,6 +20,7 @@ var minimap = new GameObject("Minimap").AddComponent<Minimap>();
 Engine.RunFrame(FrameTime);
 var headstones = new List<TombStone>();
 var portals = new List<TeleportWorld>();
+var ships = new List<Ship>();
 
 string line;
 while ((line = Console.ReadLine()) != null)
@@ -75,6 +76,16 @@ while ((line = Console.ReadLine()) != null)
                 break;
             case "unportal":
                 UnityEngine.Object.Destroy(Nth(portals, words[1]).gameObject);
+                break;
+            case "ship":
+                ships.Add(Spawn<Ship>(words[2], words[3]));
+                ships[^1].m_name = words[1];
+                break;
+            case "sail":
+                Nth(ships, words[1]).transform.position = At(words[2], words[3]);
+                break;
+            case "sink":
+                UnityEngine.Object.Destroy(Nth(ships, words[1]).gameObject);
                 break;
             case "panel":
                 var header = GameObject.Find("MapVisualsHeader");
