@@ -1,6 +1,4 @@
-using System;
 using System.Collections.Generic;
-using BepInEx.Configuration;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,9 +1,6 @@
-using BepInEx.Configuration;
 using HarmonyLib;
 using System;
 using System.Reflection;
-using UnityEngine;
-using UnityEngine.UI;
 
 namespace MapAndMarkers
 {
