@@ -16,7 +16,7 @@ namespace MapAndMarkers
         public const string PluginName = "Map And Markers QoL";
         public const string PluginVersion = "1.0.15";
 
-        // Feature 1 Settings
+        // Map Visuals settings
         internal static ConfigEntry<bool> MapVisualsEnabled = null;
         internal static ConfigEntry<PinTextMode> TextMode = null;
         internal static ConfigEntry<bool> PanelExpanded = null;
@@ -40,19 +40,19 @@ namespace MapAndMarkers
             ("Quest", new[] { Minimap.PinType.Hildir1, Minimap.PinType.Hildir2, Minimap.PinType.Hildir3 })
         };
 
-        // Feature 2 Settings
+        // Cross Death Pin settings
         internal static ConfigEntry<bool> CrossDeathPinEnabled = null;
         internal static ConfigEntry<float> DeathMaxSearchRadius = null;
         internal static ConfigEntry<bool> GreyOutPastDeaths = null;
 
-        // Feature 3 Settings
+        // Auto Portal Pins settings
         internal static ConfigEntry<bool> AutoPortalPinsEnabled = null;
         internal static ConfigEntry<float> PortalClusterRadius = null;
         internal static ConfigEntry<int> PortalMaxInlineLabels = null;
         internal static ConfigEntry<string> PortalHubLabelFormat = null;
         internal static ConfigEntry<string> UntaggedPortalLabel = null;
 
-        // Feature 4 Settings
+        // Ship Pins settings
         internal static ConfigEntry<bool> ShipPinsEnabled = null;
         internal static ConfigEntry<Minimap.PinType> ShipPinIcon = null;
         internal static ConfigEntry<float> ShipUpdateDistanceThreshold = null;
@@ -67,7 +67,7 @@ namespace MapAndMarkers
         /// </summary>
         private void Awake()
         {
-            // Feature 1 Configurations
+            // Map Visuals configuration
             MapVisualsEnabled = Config.Bind("1_MapVisuals", "Enabled", true, "Enable in-map marker text & filter panel.");
             TextMode = Config.Bind("1_MapVisuals", "MarkerTextMode", PinTextMode.Vanilla, "Marker text mode: Vanilla, AlwaysShow, or AlwaysHide.");
             PanelExpanded = Config.Bind("1_MapVisuals", "PanelExpanded", true, "Start Map Visuals panel expanded on large map.");
@@ -86,19 +86,19 @@ namespace MapAndMarkers
                 }
             }
 
-            // Feature 2 Configurations
+            // Cross Death Pin configuration
             CrossDeathPinEnabled = Config.Bind("2_CrossDeathPin", "Enabled", true, "Auto-cross death pins when headstones are cleared and grey out past death markers.");
             DeathMaxSearchRadius = Config.Bind("2_CrossDeathPin", "MaxSearchRadius", 50f, "Max horizontal distance (m) to match cleared headstone to death pin.");
             GreyOutPastDeaths = Config.Bind("2_CrossDeathPin", "GreyOutPastDeaths", true, "Keep only your latest unrecovered death marker bright white; grey out older/crossed ones.");
 
-            // Feature 3 Configurations
+            // Auto Portal Pins configuration
             AutoPortalPinsEnabled = Config.Bind("3_AutoPortalPins", "Enabled", true, "Auto-pin portals on the map with clustering to prevent base clutter.");
             PortalClusterRadius = Config.Bind("3_AutoPortalPins", "ClusterRadius", 25f, "Portals within this horizontal distance (m) are grouped into one pin.");
             PortalMaxInlineLabels = Config.Bind("3_AutoPortalPins", "MaxInlineLabels", 2, "List portal tags inline up to this count; above this, use HubLabelFormat.");
             PortalHubLabelFormat = Config.Bind("3_AutoPortalPins", "HubLabelFormat", "Portal Hub ({0})", "Label format for clustered base hubs.");
             UntaggedPortalLabel = Config.Bind("3_AutoPortalPins", "UntaggedPortalLabel", "Portal", "Label for an untagged single portal.");
 
-            // Feature 4 Configurations
+            // Ship Pins configuration
             ShipPinsEnabled = Config.Bind("4_ShipPins", "Enabled", true, "Automatically pin ships on the map and update as you sail.");
             ShipPinIcon = Config.Bind("4_ShipPins", "ShipPinIcon", Minimap.PinType.Icon3, "Map pin icon type for ships.");
             ShipUpdateDistanceThreshold = Config.Bind("4_ShipPins", "UpdateDistanceThreshold", 8f, "Minimum distance (m) a ship moves before updating its pin.");
