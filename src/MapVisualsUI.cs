@@ -32,7 +32,7 @@ namespace MapAndMarkers
         private Minimap.PinType[] _lastClickTypes;
 
         // Rows registered after build so RefreshUI can update them without rebuilding
-        private readonly List<(Minimap.PinType[] types, Image eyeImage, Image iconImage)> _eyeRows =
+        private readonly List<(Minimap.PinType[] types, Image eyeImage, Image backgroundImage)> _eyeRows =
             new List<(Minimap.PinType[], Image, Image)>();
 
         public void Initialize(Minimap minimap)
