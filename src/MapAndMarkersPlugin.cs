@@ -72,10 +72,8 @@ namespace MapAndMarkers
             TextMode = Config.Bind("1_MapVisuals", "MarkerTextMode", PinTextMode.Vanilla, "Marker text mode: Vanilla, AlwaysShow, or AlwaysHide.");
             PanelExpanded = Config.Bind("1_MapVisuals", "PanelExpanded", true, "Start Map Visuals panel expanded on large map.");
 
-            foreach (var group in MarkerGroups)
+            foreach (var (label, types) in MarkerGroups)
             {
-                string label = group.Label;
-                Minimap.PinType[] types = group.Types;
                 var configEntry = Config.Bind("1_MapVisuals_Markers", "Show_" + label, true, "Show " + label + " markers.");
                 foreach (Minimap.PinType type in types)
                 {

@@ -179,8 +179,7 @@ namespace MapAndMarkers
 
                 // This is the same array instance stored in _eyeRows and passed on every click.
                 // The double-click test compares this reference.
-                var capturedTypes = row.types;
-                rowBtn.onClick.AddListener(() => OnEyeClicked(capturedTypes));
+                rowBtn.onClick.AddListener(() => OnEyeClicked(row.types));
                 // The row background is registered so RefreshUI can tint it by visibility.
                 _eyeRows.Add((row.types, eyeImg, rowBg));
 
@@ -285,13 +284,13 @@ namespace MapAndMarkers
                     float dx = x - 11.5f;
                     float dy = y - 11.5f;
                     // The pupil is a disc of radius 3 px (3² = 9), drawn only on the open eye.
-                    if ((!crossed) && (dx * dx + dy * dy <= 9f))
+                    if (!crossed && dx * dx + dy * dy <= 9f)
                         pixels[y * 24 + x] = eye;
 
                     if (crossed)
                     {
                         // diagonal slash through the eye
-                        if (Mathf.Abs((x - y)) <= 1.4f && x >= 3 && x <= 20)
+                        if (Mathf.Abs(x - y) <= 1.4f && x >= 3 && x <= 20)
                             pixels[y * 24 + x] = slash;
                     }
                 }
