@@ -88,8 +88,11 @@ namespace MapAndMarkers
         {
             var tags = new List<string>();
             foreach (var portal in group)
-                if (!string.IsNullOrEmpty(portal.GetText()) && !tags.Contains(portal.GetText()))
-                    tags.Add(portal.GetText());
+            {
+                string tag = portal.GetText();
+                if (!string.IsNullOrEmpty(tag) && !tags.Contains(tag))
+                    tags.Add(tag);
+            }
 
             if (tags.Count == 0)
                 return MapAndMarkersPlugin.UntaggedPortalLabel.Value;
